@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public enum GameState
+{
+    /// <summary>
+    /// Menu is value 0, so a fresh GameManager starts in Menu.
+    /// </summary>
+    Menu,
+    Gameplay,
+    Interstage
+}
