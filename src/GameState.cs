@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// Coarse game phases. Interstage comes between levels.
+/// </summary>
 public enum GameState
 {
     /// <summary>
