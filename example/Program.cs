@@ -255,7 +255,7 @@ public static class Game
     static AudioClip Clip(string name) => new AudioClip { name = name };
 
     // Adds a component and sets its serialized fields, private ones too, as the scene loader does.
-    static T Add<T>(GameObject g, params (string field, object value)[] fields) where T : Component, new()
+    public static T Add<T>(GameObject g, params (string field, object value)[] fields) where T : Component, new()
     {
         T component = g.AddComponent<T>();
         foreach (var (field, value) in fields)

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -121,9 +120,7 @@ public class GameTests
             part.transform.SetParent(obstacle.transform);
         area.AddComponent<BoxCollider>();
         box.AddComponent<Rigidbody>();
-        Obstacle component = obstacle.AddComponent<Obstacle>();
-        foreach (var (field, value) in new (string, object)[] { ("verticalArea", 2), ("horizontalArea", 4), ("area", area.AddComponent<SpriteRenderer>()), ("box", box), ("round", round) })
-            typeof(Obstacle).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
+        Game.Add<Obstacle>(obstacle, ("verticalArea", 2), ("horizontalArea", 4), ("area", area.AddComponent<SpriteRenderer>()), ("box", box), ("round", round));
         obstacle.SetActive(true);
         Assert.True(box.activeSelf);
         Assert.False(round.activeSelf);
