@@ -17,7 +17,6 @@ public class ADHelperActive : MonoBehaviour
         // Ads are shown only once Will_GameManager exists. This runs on every enable.
         if (Will_GameManager.Instance!=null)
         {            
-        // Both handled cases call the same ShowAD.
         switch (AdTypeSelect)
         {
             case ADType.广告接口:
@@ -25,7 +24,7 @@ public class ADHelperActive : MonoBehaviour
                     Debug.Log("所挂物体的名字" + transform.name + "      展示广告");
                 break;
             case ADType.广告视频接口:                  
-                    Will_ToAndroid.ShowAD();
+                    Will_ToAndroid.ShowVideoAD();
                     Debug.Log("所挂物体的名字" + transform.name + "      视频广告");
                     break;
             default:

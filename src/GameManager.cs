@@ -136,8 +136,9 @@ public class GameManager : Singleton<GameManager>
 
 	public void NextLevel ()
 	{
-		// Unlike PlayerWon, this has no wrap at maxLevels.
-		SceneManager.LoadScene (SceneManager.GetActiveScene ().buildIndex + 1);
+		// Wraps past the last level to 1, as PlayerWon saves it.
+		int index = SceneManager.GetActiveScene ().buildIndex + 1;
+		SceneManager.LoadScene (index > maxLevels ? 1 : index);
 	}
 
 	public void StartGame ()

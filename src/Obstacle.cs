@@ -148,7 +148,8 @@ public class Obstacle : MonoBehaviour
 
 
         // One full back-and-forth takes 2π/speed seconds.
-        float height_cosMult = (Mathf.Cos((Time.time + manuelTime) * speed) + 1) / 2;
+        time += Time.deltaTime;
+        float height_cosMult = (Mathf.Cos((time + manuelTime) * speed) + 1) / 2;
         obstacleRb.MovePosition(Vector3.Lerp(posA, posB, height_cosMult));
     }
 }

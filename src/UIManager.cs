@@ -27,7 +27,7 @@ public class UiManager : Singleton<UiManager>
     public Text reviveCount;
 
     /// <summary>
-    /// Fade timers. t drives the opening fade and the completion text, t3 the game-over text, t4
+    /// Fade timers. t drives the opening fade, t2 the completion text, t3 the game-over text, t4
     /// the dark backdrop, shared by both overlays.
     /// </summary>
     private float t;
@@ -93,8 +93,8 @@ public class UiManager : Singleton<UiManager>
             CompleteLevel();
         }
 
-        // Fading and CompleteLevel both advance t, so once completion starts at t below 1 the
-        // backdrop is written twice per frame by competing lerps until t reaches 1.
+        // Fading and CompleteLevel both write the backdrop, so once completion starts at t below 1
+        // the backdrop is written twice per frame by competing lerps until t reaches 1.
         if (t < 1f)
             Fading();
 
@@ -114,7 +114,7 @@ public class UiManager : Singleton<UiManager>
     {
         // At 0.45 per second the text reaches full opacity after about 2.2 seconds, while the
         // backdrop at 1.5 per second reaches 0.55 alpha in about 0.67 seconds.
-        t+= 0.45f * Time.deltaTime;
+        t2+= 0.45f * Time.deltaTime;
         t4 += 1.5f * Time.deltaTime;
 
         tapToContinue.SetActive(false);
@@ -125,13 +125,13 @@ public class UiManager : Singleton<UiManager>
 
         back.gameObject.SetActive(true);
         back.color = new Color(0f, 0f, 0f, Mathf.Lerp(0f, .55f, t4));
-        lvCompleted.color = new Color(1f, 1f, 1f, Mathf.Lerp(0f, 1f, t));
+        lvCompleted.color = new Color(1f, 1f, 1f, Mathf.Lerp(0f, 1f, t2));
 
         tapContinue.gameObject.SetActive(true);
-        tapContinue.color = new Color(1f, 1f, 1f, Mathf.Lerp(0f, 1f, t));
+        tapContinue.color = new Color(1f, 1f, 1f, Mathf.Lerp(0f, 1f, t2));
 
         // The pulsing animation on the tap prompt starts once the text is about half visible.
-        if (t > 0.5f)
+        if (t2 > 0.5f)
         {
             tapContinue.GetComponent<Animator>().SetBool("play", true);
         }

@@ -180,7 +180,12 @@ public class GameTests
         Assert.True(GameObject.Find("Stage1").transform.GetChild(0).GetComponent<Animator>().GetBool("Fly"));
         Assert.Equal("Stage2", GameManager.Instance.currentStage.name);
         Assert.Equal(GameState.Gameplay, GameManager.Instance.State);
-        Run(ClearStage(20), "wait 1");
+        Run(Drag(20, 0, 23, 0, 8), Drag(23, 0, 23, -5, 0));
+        Until(() => Ui.isLevelCompleted);
+        Run("wait 0.5");
+        Assert.True(Ui.lvCompleted.color.a < 0.5f, "the text fades in");
+        Run("wait 2");
+        Assert.Equal(1, Ui.lvCompleted.color.a);
         Assert.Equal("关卡通过", Ui.lvCompleted.text);
         Assert.Contains("[sound] win", Out);
         Assert.Contains("展示广告", Out);
@@ -188,7 +193,7 @@ public class GameTests
     }
 
     [Fact]
-    public void WinningTheLastLevelSavesLevelOne()
+    public void WinningTheLastLevelSavesAndLoadsLevelOne()
     {
         PlayerPrefs.SetInt("lastLevel", 121);
         Game.Start();
@@ -196,6 +201,8 @@ public class GameTests
         GameManager.Instance.NextStage();
         GameManager.Instance.NextStage();
         Assert.Equal(1, PlayerPrefs.GetInt("lastLevel"));
+        Run("wait 0.1", "click tapToContinue_c", "wait 0.1");
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
     }
 
     [Fact]
@@ -310,6 +317,11 @@ public class GameTests
         Assert.Contains("[Android] ShowAD", Out);
         Ui.tapToContinue_c.SetActive(true);
         Assert.Contains("tapToContinue_c      展示广告", Out);
+        GameObject video = new GameObject("Video");
+        video.SetActive(false);
+        video.AddComponent<ADHelperActive>().AdTypeSelect = ADType.广告视频接口;
+        video.SetActive(true);
+        Assert.Contains("[Android] ShowVideoAD", Out);
         Run("click Continue", "wait 0.1");
         Assert.Same(bridge, Will_GameManager.Instance);
         Assert.Single(Object.FindObjectsOfType<Will_GameManager>());
