@@ -70,6 +70,8 @@ public class GameTests
     [Fact]
     public void StartButtonBeginsPlay()
     {
+        // The resumed level has started before the first click.
+        PlayerPrefs.SetInt("lastLevel", 5);
         Game.Start();
         Player player = GameObject.Find("Player").GetComponent<Player>();
         Run("click Start");
@@ -77,6 +79,7 @@ public class GameTests
         Assert.True(Ui.gameplay.activeSelf);
         Assert.True(player.enabled);
         Assert.Equal(GameState.Gameplay, GameManager.Instance.State);
+        Assert.Equal("soundOn", Ui.sound.sprite.name);
     }
 
     [Fact]
