@@ -88,7 +88,7 @@ public class ColorBlock : MonoBehaviour
         }
     }
 
-    public void LookForNeghbours()
+    public void LookForNeighbours()
     {
         // The list is filled once and never pruned. Calling this again appends duplicates.
         Collider[] hitColliders = Physics.OverlapSphere(transform.position, detectionRadius);

@@ -24,7 +24,7 @@ public class ColorBlockManager : MonoBehaviour
     {
         foreach(ColorBlock c in colorBlocks)
         {
-            c.LookForNeghbours();
+            c.LookForNeighbours();
         }
     }
 

@@ -24,7 +24,7 @@ public class Obstacle : MonoBehaviour
     [SerializeField]
     private float speed = 1;
 
-    private bool isScaleble = true;
+    private bool isScalable = true;
 
     [Header("Components")]
     [SerializeField]
@@ -34,7 +34,7 @@ public class Obstacle : MonoBehaviour
     private GameObject box, round;
     private float time;
 
-    private float manuelTime;
+    private float timeOffset;
 
     private GameObject saw;
 
@@ -85,7 +85,7 @@ public class Obstacle : MonoBehaviour
             if (saw != null)
             {
                 saw.transform.localPosition = new Vector3(horiOffset, 0, 0);
-                if (isScaleble)
+                if (isScalable)
                 {
                     saw.transform.localScale = new Vector3(1, height, verticalArea);
                 }
@@ -104,7 +104,7 @@ public class Obstacle : MonoBehaviour
             if (saw != null)
             {
                 saw.transform.localPosition = Vector3.zero;
-                if (isScaleble)
+                if (isScalable)
                 {
                     saw.transform.localScale = new Vector3(horizontalArea, height, verticalArea);
                 }
@@ -131,7 +131,7 @@ public class Obstacle : MonoBehaviour
 
         // The phase at time 0 is π·beginAt, matching the start position set above. Example:
         // beginAt 0.5 and speed 2 give π/4, and π/4·2 = π/2.
-        manuelTime = Mathf.PI * (beginAt / speed);
+        timeOffset = Mathf.PI * (beginAt / speed);
     }
 
     private void Update()
@@ -141,7 +141,7 @@ public class Obstacle : MonoBehaviour
 
     private void Movement()
     {
-        // With speed 0, manuelTime is infinite or NaN from Awake. The early return keeps it out of
+        // With speed 0, timeOffset is infinite or NaN from Awake. The early return keeps it out of
         // the cosine.
         if (obstacleRb == null || speed == 0)
             return;
@@ -149,7 +149,7 @@ public class Obstacle : MonoBehaviour
 
         // One full back-and-forth takes 2π/speed seconds.
         time += Time.deltaTime;
-        float height_cosMult = (Mathf.Cos((time + manuelTime) * speed) + 1) / 2;
+        float height_cosMult = (Mathf.Cos((time + timeOffset) * speed) + 1) / 2;
         obstacleRb.MovePosition(Vector3.Lerp(posA, posB, height_cosMult));
     }
 }

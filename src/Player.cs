@@ -72,7 +72,7 @@ public class Player : MonoBehaviour, IBlock
 			// The offset keeps the grab point, so the figure does not jump under the finger.
 			offset = transform.position - pos;
 			anim.SetBool("Grounded", false);
-			SoundManager.Instance.PlayerUpound();
+			SoundManager.Instance.PlayerUpSound();
 		}
 
 		// A release is handled in any state, not only in Gameplay.

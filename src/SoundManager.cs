@@ -55,7 +55,7 @@ public class SoundManager : Singleton<SoundManager>
         }
     }
 
-    public void PlayerUpound()
+    public void PlayerUpSound()
     {
         if (SFXAudio.isActiveAndEnabled)
         {

@@ -156,7 +156,7 @@ public class GameTests
         diagonal.transform.localPosition = new Vector3(1, 0, -1);
         diagonal.AddComponent<BoxCollider>();
         ColorBlock d = diagonal.AddComponent<ColorBlock>();
-        d.LookForNeghbours();
+        d.LookForNeighbours();
         Assert.False(Joined(d));
         Object.Destroy(a.gameObject);
         Run("wait 0.02");
