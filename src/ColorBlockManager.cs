@@ -28,12 +28,12 @@ public class ColorBlockManager : MonoBehaviour
         }
     }
 
-    public void RemoveBlock(ColorBlock go)
+    public void RemoveBlock(ColorBlock block)
     {
-        if (go != null)
+        if (block != null)
         {
-            colorBlocks.Remove(go);
-            Destroy(go.gameObject);
+            colorBlocks.Remove(block);
+            Destroy(block.gameObject);
         }
 
         StartCoroutine(ResetBlocks());

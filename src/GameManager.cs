@@ -19,15 +19,14 @@ public class GameManager : Singleton<GameManager>
 
 	private Player player;
 
-	private int count;
+	private int revivesLeft;
 	private int maxLevels = 121;
 
 	protected override void Awake ()
 	{
 		base.Awake ();
-		// count holds the revives left. Only Revive decrements it, and GameOver reports
-		// CannotRevive once it reaches zero.
-		count = 3;
+		// Only Revive decrements it, and GameOver reports CannotRevive once it reaches zero.
+		revivesLeft = 3;
 		int lastLevel = PlayerPrefs.GetInt("lastLevel", 0);
 		// Resumes the saved level. With no saved value this means build index 0.
 		if(lastLevel != SceneManager.GetActiveScene().buildIndex)
@@ -67,12 +66,12 @@ public class GameManager : Singleton<GameManager>
 
 	public void GameOver ()
 	{
-		if(count == 0)
+		if(revivesLeft == 0)
         {
 			UiManager.Instance.CannotRevive();         
         }
 
-		UiManager.Instance.ChangeReviveCount (count);
+		UiManager.Instance.ChangeReviveCount (revivesLeft);
 		Will_ToAndroid.ShowAD();
 		Debug.Log("Game over.");
 		state = GameState.Menu;
@@ -110,10 +109,10 @@ public class GameManager : Singleton<GameManager>
 		UiManager.Instance.Revive();
 		UiManager.Instance.isGameOver = false;
 		Debug.Log("游戏复活");
-		count--;
+		revivesLeft--;
 	}
 	/// <summary>
-	/// Unlike Revive, this path leaves count unchanged.
+	/// Unlike Revive, this path leaves revivesLeft unchanged.
 	/// </summary>
 	void CompleteMethod(bool completed, string advertiser)
 	{
