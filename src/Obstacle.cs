@@ -49,9 +49,6 @@ public class Obstacle : MonoBehaviour
         if (dangerCollider == null)
             dangerCollider = area.GetComponent<BoxCollider>();
 
-        if (dangerCollider == null)
-            dangerCollider = area.GetComponent<BoxCollider>();
-
         // A round saw is used only for a one-row, non-Vertical obstacle. Anything taller uses the
         // box.
         if (verticalArea > 1 || type == ObstacleType.Vertical)
@@ -68,7 +65,7 @@ public class Obstacle : MonoBehaviour
         }
         if (area != null)
         {
-            area.size = new Vector2((float) horizontalArea, (float) verticalArea);
+            area.size = new Vector2(horizontalArea, verticalArea);
         }
 
         // Integer division gives (height-1)/2. Examples: height 3 gives 1, and height 4 gives 2 -
