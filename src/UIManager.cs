@@ -153,7 +153,7 @@ public class UiManager : Singleton<UiManager>
         tapContinue.gameObject.SetActive(true);
 
         back.gameObject.SetActive(true);
-        back.gameObject.GetComponent<Image>().color = new Color(0f, 0f, 0f, Mathf.Lerp(0f, .55f, t4));
+        back.color = new Color(0f, 0f, 0f, Mathf.Lerp(0f, .55f, t4));
         lvCompleted.color = new Color(1f, 1f, 1f, Mathf.Lerp(0f, 1f, t3));
         tapContinue.color = new Color(1f, 1f, 1f, Mathf.Lerp(0f, 1f, t3));
 
